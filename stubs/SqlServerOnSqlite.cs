@@ -23,7 +23,7 @@ namespace ClinicInTheClouds.Stubs
 
         protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree)
         {
-            DbCommand sqlCommand = SqlProviderServices.Instance.CreateCommandDefinition(providerManifest, commandTree).CreateCommand();
+            var sqlCommand = SqlProviderServices.Instance.CreateCommandDefinition(providerManifest, commandTree).CreateCommand();
             string text = sqlCommand.CommandText.Replace("[dbo].", "").Replace("INSERT [", "INSERT INTO [");
             text = Regex.Replace(text, @"(?s)\s+SELECT (.*)@@ROWCOUNT(.*)scope_identity\(\)", ";\nSELECT $1changes()$2last_insert_rowid()");
             text = Regex.Replace(text, @"(?s)^SELECT TOP \((\d+)\)(.*)", "SELECT$2 LIMIT $1");

@@ -35,12 +35,12 @@ namespace ClinicInTheClouds
                     Groups = new GroupManager(connection, "hg-ChatHub")
                 };
                 var method = typeof(ChatHub).GetMethod(call[2]);
-                JArray arguments = JArray.Parse(call.Length > 3 ? call[3] : "[]");
+                JArray arguments = JArray.Parse(call[3]);
                 (method.Invoke(hub, method.GetParameters().Select(parameter => arguments[parameter.Position].ToObject(parameter.ParameterType)).ToArray()) as Task)?.Wait();
             }
         }
 
-        private class CallerContext : HubCallerContext
+        class CallerContext : HubCallerContext
         {
             public CallerContext(string userName, string connectionId)
             {

@@ -53,8 +53,11 @@ namespace ClinicInTheClouds.Hubs
 
         public void SendChatMessage(string from, string fromconnid, string fromid, string to, string toconnid, string toid, string message)
         {
+            from = Context.User.Identity.Name;
+            fromconnid = Context.ConnectionId;
             using (var db = new ApplicationDbContext())
             {
+                fromid = db.Users.Where(users => users.UserName == from).FirstOrDefault().Id;
                 var privateMessage = new ApplicationDbContext.PrivateMessage
                 {                    
                     FromId = fromid,
@@ -85,8 +88,10 @@ namespace ClinicInTheClouds.Hubs
 
         public void SendGroupMessage(string from, string fromid, string togroupid, string newgroupmessage, string groupchatwindow)
         {
+            from = Context.User.Identity.Name;
             using (var db = new ApplicationDbContext())
             {
+                fromid = db.Users.Where(users => users.UserName == from).FirstOrDefault().Id;
                 var privateMessage = new ApplicationDbContext.GroupMessage
                 {
                     FromName = from,

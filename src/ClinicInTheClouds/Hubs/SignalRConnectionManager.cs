@@ -4,7 +4,7 @@ namespace ClinicInTheClouds.Hubs
 {
     public class SignalRConnectionManager<T>
     {
-        private readonly ConcurrentDictionary<string, T> _connections = new ConcurrentDictionary<string, T>();
+        readonly ConcurrentDictionary<string, T> _connections = new ConcurrentDictionary<string, T>();
 
         public void Add(T key, string connectionId)
         {
