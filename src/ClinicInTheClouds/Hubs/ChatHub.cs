@@ -92,7 +92,7 @@ namespace ClinicInTheClouds.Hubs
             using (var db = new ApplicationDbContext())
             {
                 fromid = db.Users.Where(users => users.UserName == from).FirstOrDefault().Id;
-                var privateMessage = new ApplicationDbContext.GroupMessage
+                var groupMessage = new ApplicationDbContext.GroupMessage
                 {
                     FromName = from,
                     FromId = fromid,
@@ -100,7 +100,7 @@ namespace ClinicInTheClouds.Hubs
                     Message = newgroupmessage,                    
                     Timestamp = DateTime.Now
                 };
-                db.GroupMessages.Add(privateMessage);
+                db.GroupMessages.Add(groupMessage);
                 db.SaveChanges();
             }
             Clients.Caller.addGroupChatMessage(from, fromid, togroupid, newgroupmessage, groupchatwindow);
